@@ -1,0 +1,36 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+namespace Ralnelia.Blog
+{
+    public class search : System.Web.UI.Page
+    {
+        protected System.Web.Profile.DefaultProfile Profile {
+            get {
+                return ((System.Web.Profile.DefaultProfile)(this.Context.Profile));
+            }
+        }
+    
+        protected ASP.global_asax ApplicationInstance {
+            get {
+                return ((ASP.global_asax)(this.Context.ApplicationInstance));
+            }
+        }
+        protected void Page_Load(object sender, System.EventArgs e)
+        {
+            string sKey = "";
+            if (Request["skey"] != null)
+            {
+                sKey = Ralnelia_Function.InputText(Ralnelia_Function.HTMLRemove(Request["skey"].ToString()));
+            }
+            int iPage = 1;
+            if (Request["Page"] != null)
+            {
+                iPage = Convert.ToInt32(Request["Page"].ToString());
+            }
+            Response.Write(Ralnelia_Html.Search(sKey, iPage));
+        }
+    }
+}
