@@ -65,7 +65,7 @@ namespace Ralnelia.Blog
         {
             try
             {
-                string root = System.IO.Path.GetFullPath(Server.MapPath(qPath)).TrimEnd('\\') + "\\";
+                string root = System.IO.Path.GetFullPath(Server.MapPath(qPath)).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
                 string file = System.IO.Path.GetFullPath(Server.MapPath(qtPath));
                 return file.StartsWith(root, StringComparison.OrdinalIgnoreCase);
             }

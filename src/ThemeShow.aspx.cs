@@ -21,7 +21,7 @@ namespace Ralnelia.Blog
             {
                 Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.ThemePath", Request["qThemePath"].ToString());
                 Ralnelia_Html.UpThemePath(Request["qThemePath"].ToString());
-                Response.Write("<script language='javascript'>if(confirm('\\n恭喜您，新主题更改成功。\\n\\n博客重构后新主题才会生效，是否立即重构？\\n')){window.location.href='../Post/generate.aspx?create=true&furl=../System/ThemeShow.aspx';}else{window.location.href='ThemeShow.aspx';}</script>");
+                Response.Write("<script language='javascript'>if(confirm('\\n恭喜您，新主题更改成功。\\n\\n博客重构后新主题才会生效，是否立即重构？\\n')){window.location.href='../Post/generate.aspx?create=all&furl=../System/ThemeShow.aspx';}else{window.location.href='ThemeShow.aspx';}</script>");
             }
             if (Request["delThemePath"] != null)
             {

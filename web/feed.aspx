@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Ralnelia.Blog.feed" ContentType="text/xml" %>
