@@ -89,8 +89,10 @@ namespace Ralnelia.Blog.Tests
             int id = AddPost(b, "p" + u, null, Png);
             string oldPic = S("select [PicPath] from [Ralnelia_Posts] where [PostID]=" + id);
             Assert.Contains("p" + u, b.Get("/admin/Post/PostEdit.aspx?PostID=" + id));
-            b.Submit("/admin/Post/PostEdit.aspx?PostID=" + id + "&Page=1", new Form { { "Title", "r" + u }, { "CategoryID", cid.ToString() }, { "IsTop", "on" }, { "IsElite", "on" }, { "IsComment", null } }, "Button1", "FileUpload1", "b.png", Png);
+            string content = "<p>" + new string('长', 5000) + "</p>";
+            b.Submit("/admin/Post/PostEdit.aspx?PostID=" + id + "&Page=1", new Form { { "Title", "r" + u }, { "Content", content }, { "CategoryID", cid.ToString() }, { "IsTop", "on" }, { "IsElite", "on" }, { "IsComment", null } }, "Button1", "FileUpload1", "b.png", Png);
             Assert.Equal("r" + u, S("select [Title] from [Ralnelia_Posts] where [PostID]=" + id));
+            Assert.Equal(content, S("select [Content] from [Ralnelia_Posts] where [PostID]=" + id));
             Assert.Equal(cid, N("select [CategoryID] from [Ralnelia_Posts] where [PostID]=" + id));
             Assert.Equal(1, N("select [IsTop] from [Ralnelia_Posts] where [PostID]=" + id));
             Assert.Equal(1, N("select [IsElite] from [Ralnelia_Posts] where [PostID]=" + id));
