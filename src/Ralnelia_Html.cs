@@ -384,31 +384,26 @@ namespace Ralnelia.Blog
         #region 搜索、标签（动态页）
         public static string Search(string mKey, int mPage)
         {
-            string strRetuen = "";
-            try
-            {
-                DataRow[] rows = Rows("select * from [Ralnelia_Posts] where [CategoryID]<>0 and ([Title] like @Key or [Content] like @Key) order by [PostID] desc", new SqlParameter("@Key", "%" + mKey + "%")).Select();
-                strRetuen = ListPage("list", "搜索：" + mKey, rows, Math.Max(1, mPage), i => "/search.aspx?skey=" + HttpUtility.UrlEncode(Ralnelia_Function.OutputText(mKey)) + "&Page=" + i, Cfg("SiteKey"), Cfg("SiteDes"));
-            }
-            catch (Exception ex)
-            {
-                HttpContext.Current.Response.Write("H07<br/>" + ex.Message);
-                HttpContext.Current.Response.End();
-            }
-            return strRetuen;
+            return Found("([Title] like @Key or [Content] like @Key)", mKey, "搜索：", "/search.aspx?skey=", mPage);
         }
 
         public static string Tags(string mTag, int mPage)
         {
+            return Found("[Keywords] like @Key", mTag, "标签：", "/tags.aspx?t=", mPage);
+        }
+
+        //符合条件的日志列表页
+        private static string Found(string mWhere, string mKey, string mTitle, string mLink, int mPage)
+        {
             string strRetuen = "";
             try
             {
-                DataRow[] rows = Rows("select * from [Ralnelia_Posts] where [CategoryID]<>0 and [Keywords] like @Tag order by [PostID] desc", new SqlParameter("@Tag", "%" + mTag + "%")).Select();
-                strRetuen = ListPage("list", "标签：" + mTag, rows, Math.Max(1, mPage), i => "/tags.aspx?t=" + HttpUtility.UrlEncode(Ralnelia_Function.OutputText(mTag)) + "&Page=" + i, Cfg("SiteKey"), Cfg("SiteDes"));
+                DataRow[] rows = Rows("select * from [Ralnelia_Posts] where [CategoryID]<>0 and " + mWhere + " order by [PostID] desc", new SqlParameter("@Key", "%" + mKey + "%")).Select();
+                strRetuen = ListPage("list", mTitle + mKey, rows, Math.Max(1, mPage), i => mLink + HttpUtility.UrlEncode(Ralnelia_Function.OutputText(mKey)) + "&Page=" + i, Cfg("SiteKey"), Cfg("SiteDes"));
             }
             catch (Exception ex)
             {
-                HttpContext.Current.Response.Write("H08<br/>" + ex.Message);
+                HttpContext.Current.Response.Write("H07<br/>" + ex.Message);
                 HttpContext.Current.Response.End();
             }
             return strRetuen;
