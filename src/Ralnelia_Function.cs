@@ -118,7 +118,7 @@ namespace Ralnelia.Blog
         /// </summary>
         public static bool IsEmail(string mText)
         {
-            return Regex.IsMatch(mText ?? "", @"^[\w\.\-]+@[\w\-]+(\.[\w\-]+)+$");
+            return Regex.IsMatch(OutputText(mText), @"^\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$");
         }
 
         /// <summary>

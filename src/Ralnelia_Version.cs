@@ -109,6 +109,7 @@ namespace Ralnelia.Blog
         /// </summary>
         public static string SysHome()
         {
+            Ralnelia_System.security_ifrm();
             string strRetuen = "";
             try
             {

@@ -28,9 +28,9 @@ namespace Ralnelia.Blog.Tests
             return b;
         }
 
-        string NewUser(string pass)
+        string NewUser(string pass, string prefix = "u")
         {
-            string n = Uniq(), name = "u" + n + "@example.com";
+            string n = Uniq(), name = prefix + n + "@example.com";
             string body = site.Admin().Submit("/admin/System/UserAdd.aspx", new Form { { "UserName", name }, { "NickName", "nick" + n }, { "UserPass1", pass }, { "UserPass2", pass } });
             Assert.Contains("用户添加", body);
             return name;
@@ -62,6 +62,18 @@ namespace Ralnelia.Blog.Tests
             string home = b.Get("/admin/sysHome.aspx");
             Assert.Contains("已注册", home);
             Assert.Contains(">" + Count("select count(*) from [Ralnelia_Users]") + "<", home);
+            home = site.NewBrowser().Get("/admin/sysHome.aspx");
+            Assert.Contains("security error", home);
+            Assert.DoesNotContain("已注册", home);
+
+            // Every address the forms accept logs in, "+" and "'" too; what is no address is refused.
+            foreach (string prefix in new[] { "li+", "o'" })
+            {
+                Login(NewUser("p123456", prefix), "p123456", out body);
+                Assert.Contains("name=\"ifrm\"", body);
+            }
+            Login("not-an-email", "p123456", out body);
+            Assert.StartsWith("security error", body);
         }
 
         [Fact]
