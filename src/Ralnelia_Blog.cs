@@ -225,7 +225,7 @@ namespace Ralnelia.Blog
             try
             {
                 strRetuen = strRetuen + Head("选择", "名称", "别名", "日志/评论", "排序", "操作");
-                SqlDataReader sr = Reader("select * from [Ralnelia_Categorys] order by [OrderID],[CategoryID]");
+                SqlDataReader sr = Reader("select * from [Ralnelia_Categorys] order by [IsOnTop] desc,[OrderID],[CategoryID]");
                 while (sr.Read())
                 {
                     object id = sr["CategoryID"];
@@ -252,7 +252,7 @@ namespace Ralnelia.Blog
             string strRetuen = "<select name=\"CategoryID\">";
             try
             {
-                SqlDataReader sr = Reader("select [CategoryID],[CategoryName] from [Ralnelia_Categorys] order by [OrderID],[CategoryID]");
+                SqlDataReader sr = Reader("select [CategoryID],[CategoryName] from [Ralnelia_Categorys] order by [IsOnTop] desc,[OrderID],[CategoryID]");
                 while (sr.Read())
                 {
                     int id = Convert.ToInt32(sr["CategoryID"].ToString());
@@ -274,7 +274,7 @@ namespace Ralnelia.Blog
             try
             {
                 List<int[]> list = new List<int[]>();
-                SqlDataReader sr = Reader("select [CategoryID],[OrderID] from [Ralnelia_Categorys] order by [OrderID],[CategoryID]");
+                SqlDataReader sr = Reader("select [CategoryID],[OrderID] from [Ralnelia_Categorys] order by [IsOnTop] desc,[OrderID],[CategoryID]");
                 while (sr.Read())
                 {
                     list.Add(new int[] { Convert.ToInt32(sr[0].ToString()), Convert.ToInt32(sr[1].ToString()) });
@@ -311,8 +311,8 @@ namespace Ralnelia.Blog
                 {
                     object id = sr["CommentID"];
                     int isElite = Convert.ToInt32(sr["IsElite"].ToString());
-                    strRetuen = strRetuen + TR + Td(Box(id)) + Td((isElite == 1 ? "<span class=\"red\">[精]</span>" : "") + sr["Nickname"]);
-                    strRetuen = strRetuen + Td(Ralnelia_Function.GetDiaryIntro(sr["Content"].ToString(), 60)) + Td(Name(posts, sr["PostID"])) + Td(Time(sr["PubTime"]) + "<br/>" + sr["PubIP"]);
+                    strRetuen = strRetuen + TR + Td(Box(id)) + Td((isElite == 1 ? "<span class=\"red\">[精]</span>" : "") + HttpUtility.HtmlEncode(Ralnelia_Function.OutputText(sr["Nickname"].ToString())));
+                    strRetuen = strRetuen + Td(HttpUtility.HtmlEncode(Ralnelia_Function.GetDiaryIntro(Ralnelia_Function.OutputText(sr["Content"].ToString()), 60))) + Td(Name(posts, sr["PostID"])) + Td(Time(sr["PubTime"]) + "<br/>" + sr["PubIP"]);
                     strRetuen = strRetuen + Td(Flag(isElite, "精华", "取消精华", "IsElite", "CommentID", id, tail) + Go("编辑", "'CommentEdit.aspx?CommentID=" + id + tail + "'") + Tip("删除", "'?delID=" + id + tail + "'")) + "</tr>\r\n";
                 }
                 sr.Close();
@@ -506,6 +506,10 @@ namespace Ralnelia.Blog
             {
                 string root = Path.GetFullPath(HttpContext.Current.Server.MapPath("/upfile/")).TrimEnd('/', '\\');
                 Dictionary<int, string> atts = Names("select [AttID],[AttPath] from [Ralnelia_Atts]");
+                foreach (KeyValuePair<int, string> a in atts)
+                {
+                    if (!File.Exists(HttpContext.Current.Server.MapPath(a.Value))) Exec("delete from [Ralnelia_Atts] where [AttID]=" + a.Key);
+                }
                 if (Directory.Exists(root))
                 {
                     HashSet<string> known = new HashSet<string>(atts.Values, StringComparer.OrdinalIgnoreCase);

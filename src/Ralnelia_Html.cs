@@ -80,7 +80,7 @@ namespace Ralnelia.Blog
             DataTable dt = (DataTable)HttpContext.Current.Items["rh_cats"];
             if (dt == null)
             {
-                dt = Rows("select * from [Ralnelia_Categorys] order by [OrderID],[CategoryID]");
+                dt = Rows("select * from [Ralnelia_Categorys] order by [IsOnTop] desc,[OrderID],[CategoryID]");
                 HttpContext.Current.Items["rh_cats"] = dt;
             }
             return dt;

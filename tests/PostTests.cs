@@ -101,6 +101,8 @@ namespace Ralnelia.Blog.Tests
             Assert.NotEqual(oldPic, newPic);
             Assert.False(File.Exists(Path.Combine(site.WebRoot, oldPic.TrimStart('/'))));
             Assert.True(File.Exists(Path.Combine(site.WebRoot, newPic.TrimStart('/'))));
+            Assert.Equal(0, N("select count(*) from [Ralnelia_Atts] where [AttPath]=@p0", oldPic));
+            Assert.DoesNotContain(oldPic, b.Get("/admin/Post/AttShow.aspx"));
             Q("update [Ralnelia_Posts] set [IsTop]=0 where [PostID]=" + id);
         }
 
@@ -199,8 +201,16 @@ namespace Ralnelia.Blog.Tests
             Assert.Equal(oc, N("select [OrderID] from [Ralnelia_Categorys] where [CategoryID]=" + a));
             b.Get("/admin/Post/CategoryShow.aspx?Order=down&CategoryID=" + c);
             Assert.Equal(oc, N("select [OrderID] from [Ralnelia_Categorys] where [CategoryID]=" + c));
-            b.Get("/admin/Post/CategoryShow.aspx?IsOnTop=1&CategoryID=" + a);
-            Assert.Equal(1, N("select [IsOnTop] from [Ralnelia_Categorys] where [CategoryID]=" + a));
+            b.Get("/admin/Post/CategoryShow.aspx?IsOnTop=1&CategoryID=" + c);
+            Assert.Equal(1, N("select [IsOnTop] from [Ralnelia_Categorys] where [CategoryID]=" + c));
+            // Pinned first in the list, the post form's drop-down and the public sidebar; nothing above it to move up past.
+            foreach (string page in new[] { "/admin/Post/CategoryShow.aspx", "/admin/Post/PostAdd.aspx", "/search.aspx?skey=x" })
+            {
+                string body = b.Get(page);
+                Assert.True(body.IndexOf("cb" + u) > 0 && body.IndexOf("cb" + u) < body.IndexOf("cc" + u), page);
+            }
+            b.Get("/admin/Post/CategoryShow.aspx?Order=up&CategoryID=" + c);
+            Assert.Equal(oc, N("select [OrderID] from [Ralnelia_Categorys] where [CategoryID]=" + c));
             b.Get("/admin/Post/CategoryShow.aspx?delID=" + a + "," + c);
             Assert.Equal(0, N("select count(*) from [Ralnelia_Categorys] where [CategoryID] in (" + a + "," + c + ")"));
         }
@@ -214,9 +224,13 @@ namespace Ralnelia.Blog.Tests
             int pid = N("select [PostID] from [Ralnelia_Posts] where [Title]=@p0", "cm" + u);
             for (int i = 0; i < 2; i++)
                 Q("insert into [Ralnelia_Comments]([CategoryID],[PostID],[UserID],[Nickname],[Content],[IsElite],[PubIP],[PubTime]) values(1,@p0,0,@p1,'hello',0,'127.0.0.1',@p2)", pid, "n" + i + u, DateTime.Now);
+            Q("insert into [Ralnelia_Comments]([CategoryID],[PostID],[UserID],[Nickname],[Content],[IsElite],[PubIP],[PubTime]) values(1,@p0,0,@p1,@p2,0,'127.0.0.1',@p3)", pid, "<b>" + u + "</b>", "a<b c" + u, DateTime.Now);
             Q("update [Ralnelia_Posts] set [CommentCount]=5 where [PostID]=" + pid);
             int cid = N("select [CommentID] from [Ralnelia_Comments] where [Nickname]=@p0", "n0" + u);
-            Assert.Contains("n0" + u, b.Get("/admin/Post/CommentShow.aspx"));
+            string list = b.Get("/admin/Post/CommentShow.aspx");
+            Assert.Contains("n0" + u, list);
+            Assert.Contains(">&lt;b&gt;" + u + "&lt;/b&gt;<", list);
+            Assert.Contains(">a&lt;b c" + u + "<", list);
             Assert.Contains("n0" + u, b.Get("/admin/Post/CommentEdit.aspx?CommentID=" + cid));
             b.Submit("/admin/Post/CommentEdit.aspx?CommentID=" + cid, new Form { { "Content", "bye" + u } });
             Assert.Equal("bye" + u, S("select [Content] from [Ralnelia_Comments] where [CommentID]=" + cid));
@@ -224,7 +238,7 @@ namespace Ralnelia.Blog.Tests
             Assert.Equal(1, N("select [IsElite] from [Ralnelia_Comments] where [CommentID]=" + cid));
             b.Get("/admin/Post/CommentShow.aspx?delID=" + cid);
             Assert.Equal(0, N("select count(*) from [Ralnelia_Comments] where [CommentID]=" + cid));
-            Assert.Equal(1, N("select [CommentCount] from [Ralnelia_Posts] where [PostID]=" + pid));
+            Assert.Equal(2, N("select [CommentCount] from [Ralnelia_Posts] where [PostID]=" + pid));
         }
 
         [Fact]
