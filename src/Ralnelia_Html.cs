@@ -389,16 +389,17 @@ namespace Ralnelia.Blog
 
         public static string Tags(string mTag, int mPage)
         {
-            return Found("[Keywords] like @Key", mTag, "标签：", "/tags.aspx?t=", mPage);
+            return Found("[Keywords] like @Key", mTag, "标签：", "/tags.aspx?t=", mPage, r => Array.Exists(r["Keywords"].ToString().Split(','), k => string.Compare(k.Trim(), mTag, true) == 0));
         }
 
-        //符合条件的日志列表页
-        private static string Found(string mWhere, string mKey, string mTitle, string mLink, int mPage)
+        //符合条件的日志列表页（mMatch 再筛选）
+        private static string Found(string mWhere, string mKey, string mTitle, string mLink, int mPage, Predicate<DataRow> mMatch = null)
         {
             string strRetuen = "";
             try
             {
                 DataRow[] rows = Rows("select * from [Ralnelia_Posts] where [CategoryID]<>0 and " + mWhere + " order by [PostID] desc", new SqlParameter("@Key", "%" + mKey + "%")).Select();
+                if (mMatch != null) rows = Array.FindAll(rows, mMatch);
                 strRetuen = ListPage("list", mTitle + mKey, rows, Math.Max(1, mPage), i => mLink + HttpUtility.UrlEncode(Ralnelia_Function.OutputText(mKey)) + "&Page=" + i, Cfg("SiteKey"), Cfg("SiteDes"));
             }
             catch (Exception ex)

@@ -137,7 +137,7 @@ namespace Ralnelia.Blog.Tests
         [Fact]
         public void FeedIsRss()
         {
-            string title = "Fed " + U();
+            string title = "Q&A " + U();
             AddPost(title);
             XmlDocument x = new XmlDocument();
             x.LoadXml(site.NewBrowser().Get("/feed.aspx"));
@@ -150,6 +150,7 @@ namespace Ralnelia.Blog.Tests
         {
             string word = "w" + U(), tag = "t" + U();
             InsertPosts(1, word, "x," + tag, 11);
+            InsertPosts(1, "v" + U(), tag + "x", 1); // another tag holding this one: not on its page
             site.Scalar("insert into [Ralnelia_Tags]([TagLen],[TagText],[HitCount],[CiteCount],[Keywords],[Description],[IsElite],[UpdateTime]) values(11,@t,0,1,'','',0,@d)", new SqlParameter("@t", tag), new SqlParameter("@d", DateTime.Now));
             Browser b = site.NewBrowser();
 
