@@ -86,6 +86,9 @@ namespace Ralnelia.Blog
             };
 
             Ralnelia_SqlHelper.ExecuteNonQuery(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, _SqlQuery, _Params);
+
+            //生成静态文件
+            Ralnelia_Html.creat_alinks();
             
             Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"外链编辑\"操作成功！\\n');window.location.href='ALinkShow.aspx';</script>");
         }

@@ -86,6 +86,7 @@ namespace Ralnelia.Blog
                     {
                         //登录并且转向到管理主页
                         Ralnelia_System.LoginSuccess(Convert.ToInt32(sdr["UserID"].ToString()), txtname, CheckBox1.Checked);
+                        sdr.Close();
 
                         Response.Redirect("main.aspx?id=" + Ralnelia_System.LoginSecurityID());
                     }

@@ -35,12 +35,12 @@ namespace Ralnelia.Blog
 
             if (Request.Cookies["tUser"] != null)
             {
-                SqlDataReader dr = Ralnelia_SqlHelper.ExecuteReader(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "SELECT * FROM [Ralnelia_Users] WHERE [UserName]=@UserName", new SqlParameter("@UserName", Request.Cookies["tUser"]["tUserName"].ToString()));
+                SqlDataReader dr = Ralnelia_SqlHelper.ExecuteReader(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "SELECT * FROM [Ralnelia_Users] WHERE [UserName]=@UserName", new SqlParameter("@UserName", Ralnelia_Function.InputText(Request.Cookies["tUser"]["tUserName"].ToString())));
                 if (dr.Read())
                 {
                     if (string.Compare(dr["UserPass"].ToString(), Ralnelia_oldUserPass) == 0)
                     {
-                        Ralnelia_SqlHelper.ExecuteNonQuery(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "UPDATE [Ralnelia_Users] set [UserPass]=@UserPass where [UserName]=@UserName", new SqlParameter("@UserPass", Ralnelia_UserPass1), new SqlParameter("@UserName", Request.Cookies["tUser"]["tUserName"].ToString()));
+                        Ralnelia_SqlHelper.ExecuteNonQuery(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "UPDATE [Ralnelia_Users] set [UserPass]=@UserPass where [UserName]=@UserName", new SqlParameter("@UserPass", Ralnelia_UserPass1), new SqlParameter("@UserName", Ralnelia_Function.InputText(Request.Cookies["tUser"]["tUserName"].ToString())));
                         Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"修改密码\"操作成功！\\n');window.location.href='../sysHome.aspx';</script>");
                     }
                     else

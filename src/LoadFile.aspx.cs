@@ -11,10 +11,11 @@ namespace Ralnelia.Blog
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            Ralnelia_System.security_ifrm();
             string[] ralnelia_doc = { ".rar", ".doc", ".docx", ".zip",".gif",".png",".jpg",".bak",".ralnelia" };
             string filePath = Server.MapPath(Request["filePath"].ToString());
             string strFileExt = filePath.Substring(filePath.LastIndexOf("."), (filePath.Length - filePath.LastIndexOf(".")));
-            if (Array.IndexOf<string>(ralnelia_doc, strFileExt) < 0)
+            if (Array.IndexOf<string>(ralnelia_doc, strFileExt) < 0 || !Ralnelia_System.IsInFolder(filePath, Server.MapPath("/temp/")))
             {
                 HttpContext.Current.Response.Write("security error");
                 HttpContext.Current.Response.End();
@@ -39,7 +40,7 @@ namespace Ralnelia.Blog
                     if (!iRange.StartsWith("-"))
                         iStart = long.Parse(iRange.Substring(0, iRange.IndexOf('-')));
                     if (!iRange.EndsWith("-"))
-                        iEnd = long.Parse(iRange.Substring(iRange.IndexOf('-') + 1));
+                        iEnd = Math.Min(long.Parse(iRange.Substring(iRange.IndexOf('-') + 1)), theFile.Length - 1);
                 }
 
                 Response.AppendHeader("Content-Range", "bytes " + iStart.ToString() + "-" + iEnd.ToString() + "/" + theFile.Length.ToString());

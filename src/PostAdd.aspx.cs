@@ -107,6 +107,8 @@ namespace Ralnelia.Blog
                 }
                 catch 
                 {
+                    Label1.Text = "图片上传失败";
+                    return;
                 }
             }
 

@@ -105,7 +105,7 @@ namespace Ralnelia.Blog
                 }
                 else
                 {
-                    ftitle.InnerHtml = "编辑日志&nbsp;&nbsp;<a  href=\"javascript:igoto();\" onClick=\"javascript:iurl('pSearch.aspx?skey=" + Server.UrlPathEncode(skey) + "&Page=" + Page + "');\" >返回管理</a>";
+                    ftitle.InnerHtml = "编辑日志&nbsp;&nbsp;<a  href=\"javascript:igoto();\" onClick=\"javascript:iurl('pSearch.aspx?skey=" + HttpUtility.UrlEncode(skey).Replace("'", "%27") + "&Page=" + Page + "');\" >返回管理</a>";
 
                 }
 
@@ -173,13 +173,11 @@ namespace Ralnelia.Blog
                     Ralnelia_Function.FolderCreat("/upfile/syspic/" + DateTime.Now.ToString("yyyyMM") + "/");
                     FileUpload1.SaveAs(Server.MapPath(_PicPath));
                     FileUpload1.Dispose();                    
-                    
-                    //删除原文件
-                    Ralnelia_Function.FileDelete(_OldPicPath);
-
                 }
                 catch
                 {
+                    Label1.Text = "图片上传失败";
+                    return;
                 }
             }
             else
@@ -245,6 +243,12 @@ namespace Ralnelia.Blog
 
             Ralnelia_SqlHelper.ExecuteNonQuery(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, _SqlQuery, _Params);
 
+            //新图片已保存，删除原文件
+            if (string.Compare(_PicPath, _OldPicPath) != 0)
+            {
+                Ralnelia_Function.FileDelete(_OldPicPath);
+            }
+
 
             Ralnelia_Blog.AttUpdate();   //附件应用检测
 
@@ -271,7 +275,7 @@ namespace Ralnelia.Blog
             else
             {
 
-                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"日志编辑\"操作成功！\\n');window.location.href='pSearch.aspx?skey=" + Server.UrlPathEncode(skey) + "&Page=" + Page + "';</script>");
+                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"日志编辑\"操作成功！\\n');window.location.href='pSearch.aspx?skey=" + HttpUtility.UrlEncode(skey).Replace("'", "%27") + "&Page=" + Page + "';</script>");
             }
 
 

@@ -6,6 +6,7 @@ using System.Web.Security;
 using System.Security.Cryptography;
 using System.IO;
 using System.Xml;
+using System.Text.RegularExpressions;
 namespace Ralnelia.Blog
 {
 	public class Ralnelia_System
@@ -229,7 +230,7 @@ namespace Ralnelia.Blog
                         HttpContext.Current.Response.End();
                     }
                 }
-            }catch
+            }catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
             {
                 HttpContext.Current.Response.Write("<script type=\"text/javascript\">alert(\"security error\");window.location.href=\"Default.aspx\";</script>");
                 HttpContext.Current.Response.End();
@@ -256,7 +257,13 @@ namespace Ralnelia.Blog
                     HttpContext.Current.Response.Write("<script language='javascript'>alert(\"security error\");window.location.href='../Default.aspx';</script>");
                     HttpContext.Current.Response.End();
                 } 
-            }catch
+                //cookies中的用户须在本会话登录，与在线表一致
+                if ((int)Ralnelia_SqlHelper.ExecuteScalar(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Ralnelia_UOnlines] where [UserName]=@UserName and [OSessionID]=@OSessionID", new SqlParameter[] { SqlParam("@UserName", Ralnelia_Function.InputText(HttpContext.Current.Request.Cookies["tUser"]["tUserName"])), SqlParam("@OSessionID", HttpContext.Current.Session.SessionID) }) == 0)
+                {
+                    HttpContext.Current.Response.Write("<script language='javascript'>alert(\"security error\");window.location.href='../Default.aspx';</script>");
+                    HttpContext.Current.Response.End();
+                }
+            }catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
             {
                 HttpContext.Current.Response.Write("<script language='javascript'>alert(\"security error\");window.location.href='../Default.aspx';</script>");
                 HttpContext.Current.Response.End();
@@ -273,6 +280,7 @@ namespace Ralnelia.Blog
         public static string UserList()
         {
             String strRetuen = "";
+            SqlDataReader sr = null;
             try
             {
                 //表头
@@ -287,7 +295,6 @@ namespace Ralnelia.Blog
                 //循环读取生成记录
 
                 string sqlstr = "select * from [Ralnelia_Users]  order by  [UserID]";
-                SqlDataReader sr;
                 sr = Ralnelia_SqlHelper.ExecuteReader(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, sqlstr, null);
 
                 while (sr.Read() == true)
@@ -296,7 +303,7 @@ namespace Ralnelia.Blog
                     strRetuen = strRetuen + "<td class=\"srow\" >" + sr["UserName"] + "</td>";
                     strRetuen = strRetuen + "<td class=\"srow\" >" + sr["NickName"] + "</td>";
                     strRetuen = strRetuen + "<td class=\"srow\" >" + sr["LoginIP"] + "</td>";
-                    strRetuen = strRetuen + "<td class=\"srow\" >" + Convert.ToDateTime(sr["LoginTime"].ToString()).ToString("yyyy-MM-dd hh:mm:ss") + "</td>";
+                    strRetuen = strRetuen + "<td class=\"srow\" >" + Convert.ToDateTime(sr["LoginTime"].ToString()).ToString("yyyy-MM-dd HH:mm:ss") + "</td>";
                     strRetuen = strRetuen + "<td class=\"srow\" >";
                     if (Convert.ToInt32(sr["UserType"].ToString()) == 9)
                     {
@@ -317,6 +324,7 @@ namespace Ralnelia.Blog
             }
             catch (Exception ex)
             {
+                if (sr != null) sr.Close();
                 HttpContext.Current.Response.Write("D01<br/>" + ex.Message);
                 HttpContext.Current.Response.End();
             }
@@ -356,8 +364,8 @@ namespace Ralnelia.Blog
                     {
                         strRetuen = strRetuen + "<div class=\"themeb\">\r\n";
                         strRetuen = strRetuen + "<img src=\"" + strCurPath + "screenshot.png\"  />\r\n";
-                        strRetuen = strRetuen + "<h3>" + iNode["name"].InnerText.ToString() + "</h3>\r\n";
-                        strRetuen = strRetuen + "<div class=\"author\">作者：<a href=\"" + iNode["website"].InnerText.ToString() + "\" target=\"_blank\">" + iNode["author"].InnerText.ToString() + "</a></div>\r\n";
+                        strRetuen = strRetuen + "<h3>" + HttpUtility.HtmlEncode(iNode["name"].InnerText.ToString()) + "</h3>\r\n";
+                        strRetuen = strRetuen + "<div class=\"author\">作者：<a href=\"" + HttpUtility.HtmlAttributeEncode(Regex.IsMatch(iNode["website"].InnerText, "^https?://", RegexOptions.IgnoreCase) ? iNode["website"].InnerText : "") + "\" target=\"_blank\">" + HttpUtility.HtmlEncode(iNode["author"].InnerText.ToString()) + "</a></div>\r\n";
                         strRetuen = strRetuen + "<div class=\"links\">\r\n";
                         strRetuen = strRetuen + "<ul>\r\n";
                         strRetuen = strRetuen + "<li><span>&radic;已启用</span></li>\r\n";
@@ -372,8 +380,8 @@ namespace Ralnelia.Blog
                     {
                         strRetuen = strRetuen + "<div class=\"themeb\">\r\n";
                         strRetuen = strRetuen + "<img src=\"" + strCurPath + "screenshot.png\"  />\r\n";
-                        strRetuen = strRetuen + "<h3>" + iNode["name"].InnerText.ToString() + "</h3>\r\n";
-                        strRetuen = strRetuen + "<div class=\"author\">作者：<a href=\"" + iNode["website"].InnerText.ToString() + "\" target=\"_blank\">" + iNode["author"].InnerText.ToString() + "</a></div>\r\n";
+                        strRetuen = strRetuen + "<h3>" + HttpUtility.HtmlEncode(iNode["name"].InnerText.ToString()) + "</h3>\r\n";
+                        strRetuen = strRetuen + "<div class=\"author\">作者：<a href=\"" + HttpUtility.HtmlAttributeEncode(Regex.IsMatch(iNode["website"].InnerText, "^https?://", RegexOptions.IgnoreCase) ? iNode["website"].InnerText : "") + "\" target=\"_blank\">" + HttpUtility.HtmlEncode(iNode["author"].InnerText.ToString()) + "</a></div>\r\n";
                         strRetuen = strRetuen + "<div class=\"links\">\r\n";
                         strRetuen = strRetuen + "<ul>\r\n";
                         strRetuen = strRetuen + "<li><a  href=\"javascript:igoto();\" onclick=\"javascript:itip( '确认删除吗','?delThemePath=" + strCurPath + "');return false;\" class=\"del\">删除</a></li>\r\n";
@@ -625,7 +633,7 @@ namespace Ralnelia.Blog
         #endregion
 
         #region 判断路径是否位于指定目录之内
-        private static bool IsInFolder(string mPath, string mFolder)
+        public static bool IsInFolder(string mPath, string mFolder)
         {
             string tFolder = Path.GetFullPath(mFolder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string tPath = Path.GetFullPath(mPath);
@@ -642,7 +650,7 @@ namespace Ralnelia.Blog
         {
             DirectoryInfo di = new DirectoryInfo(filePath);
             FileInfo[] A = di.GetFiles("*.txt", SearchOption.AllDirectories);
-            AddNewArray<FileInfo>(ref A, di.GetFiles("*.*", SearchOption.AllDirectories));
+            AddNewArray<FileInfo>(ref A, Array.FindAll(di.GetFiles("*.*", SearchOption.AllDirectories), f => f.Extension != ".txt"));
             return A;
         }
 

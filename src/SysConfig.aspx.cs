@@ -46,7 +46,7 @@ namespace Ralnelia.Blog
                     SiteUrl.Text = (qCurrentDoName);
                 }
                 SiteKey.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.SiteKey"));
-                SiteDes.Text = Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.SiteDes");
+                SiteDes.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.SiteDes"));
                 DirPost.Text = Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.DirPost");
                 DirPage.Text = Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.DirPage");
                 DirCat.Text = Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.DirCat");

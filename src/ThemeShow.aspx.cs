@@ -25,7 +25,12 @@ namespace Ralnelia.Blog
             }
             if (Request["delThemePath"] != null)
             {
-                Ralnelia_Function.FolderDelete(Request["delThemePath"].ToString());
+                //只删除主题目录之内的文件夹
+                string tDelPath = Server.MapPath(Request["delThemePath"].ToString());
+                if (Ralnelia_System.IsInFolder(tDelPath, Server.MapPath("/theme/")) && !Ralnelia_System.IsInFolder(Server.MapPath("/theme/"), tDelPath))
+                {
+                    Ralnelia_Function.FolderDelete(Request["delThemePath"].ToString());
+                }
                 Response.Redirect("ThemeShow.aspx");
             }
 
@@ -51,6 +56,8 @@ namespace Ralnelia.Blog
                 }
                 catch
                 {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，\"主题上传\"可能失败！\\n');window.location.href='ThemeShow.aspx';</script>");
+                    Response.End();
                 }
             }
             else

@@ -14,7 +14,7 @@ namespace Ralnelia.Blog
         protected void Page_Load(object sender, System.EventArgs e)
         {
             int iPostID = Ralnelia_Function.RequestIsNumber("id");
-            int iCommentCount = (int)Ralnelia_SqlHelper.ExecuteScalar(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "select [CommentCount] from [Ralnelia_Posts] where [PostID]=" + iPostID);
+            int iCommentCount = Convert.ToInt32(Ralnelia_SqlHelper.ExecuteScalar(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "select [CommentCount] from [Ralnelia_Posts] where [PostID]=" + iPostID));
             Response.Write("document.write(\"" + iCommentCount + "\");");
         }
    }

@@ -41,14 +41,16 @@ namespace Ralnelia.Blog
             //检测评论速度
             if (Request.Cookies["INumber"] != null)
             {
-                if (Convert.ToInt32(Request.Cookies["INumber"].Value.ToString()) > 10)
+                int iNumber = 0;
+                int.TryParse(Request.Cookies["INumber"].Value.ToString(), out iNumber);
+                if (iNumber > 10)
                 {
                     Response.Write("<script language='javascript'>alert('\\n请不要太频繁评论哦！\\n');window.location.href='javascript:history.go(-1)';</script>");
                     Response.End();
                 }
                 else
                 {
-                    Response.Cookies["INumber"].Value = Convert.ToString(Convert.ToInt32(Request.Cookies["INumber"].Value.ToString()) + 1);
+                    Response.Cookies["INumber"].Value = Convert.ToString(iNumber + 1);
                 }
             }
             else
@@ -69,11 +71,11 @@ namespace Ralnelia.Blog
             {
                 iVCode = Request["mcode"].ToString();
             }
-            if (Request.Cookies["vCode"] != null)
+            if (Session["vCode"] != null)
             {
-                iVCodeSave = Request.Cookies["vCode"].Value.ToString();
+                iVCodeSave = Session["vCode"].ToString();
             }
-            if (string.Compare(iVCode, iVCodeSave) != 0)
+            if (string.Compare(iVCode, "") == 0 || string.Compare(iVCode, iVCodeSave) != 0)
             {
                 Response.Write("<script language='javascript'>alert('\\n验证码错误！\\n');window.location.href='javascript:history.go(-1)';</script>");
                 Response.End();
@@ -85,7 +87,13 @@ namespace Ralnelia.Blog
                 PostID = Ralnelia_Function.RequestIsNumber("id");
             }
             int CategoryID = 0;
-            CategoryID = (int)Ralnelia_SqlHelper.ExecuteScalar(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "select [CategoryID] from [Ralnelia_Posts] where [PostID]=" + PostID);
+            object oCategoryID = Ralnelia_SqlHelper.ExecuteScalar(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "select [CategoryID] from [Ralnelia_Posts] where [PostID]=" + PostID);
+            if (oCategoryID == null)
+            {
+                Response.Write("<script language='javascript'>alert('\\n提交错误！\\n');window.location.href='javascript:history.go(-1)';</script>");
+                Response.End();
+            }
+            CategoryID = (int)oCategoryID;
             int UserID = 0;
             string Nickname = "匿名";
             string iContent = "";
@@ -101,6 +109,11 @@ namespace Ralnelia.Blog
             if (Request["returnURL"] != null)
             {
                 returnURL = Request["returnURL"].ToString();
+            }
+            //只返回本站的地址
+            if (!returnURL.StartsWith("/") || returnURL.StartsWith("//") || returnURL.StartsWith("/\\"))
+            {
+                returnURL = "/";
             }
             if (string.Compare("", iContent) == 0)
             {
@@ -125,7 +138,7 @@ namespace Ralnelia.Blog
             //静态化
             Ralnelia_Html.HtmlPost(PostID);
             Random r = new Random();
-            Response.Write("<script language='javascript'>alert('\\n谢谢您的评论\\n');window.location.href='" + returnURL + "?" + r.Next().ToString() + "';</script>");
+            Response.Write("<script language='javascript'>alert('\\n谢谢您的评论\\n');window.location.href='" + HttpUtility.JavaScriptStringEncode(returnURL) + "?" + r.Next().ToString() + "';</script>");
             Response.End();
         }
     }

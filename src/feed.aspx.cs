@@ -37,6 +37,7 @@ namespace Ralnelia.Blog
             SqlDataReader SDr = Ralnelia_SqlHelper.ExecuteReader(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "select * from [Ralnelia_Posts] where [CategoryID]<>0 order by [PostID] DESC");
             while (SDr.Read())
             {
+                int iItemStart = Content.Length;
                 try
                 {
                     string sCategoryName = (string)Ralnelia_SqlHelper.ExecuteScalar(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "SELECT [CategoryName] FROM [Ralnelia_Categorys] where [CategoryID]=" + Convert.ToInt32(SDr["CategoryID"].ToString()));
@@ -50,7 +51,10 @@ namespace Ralnelia.Blog
                     Content = Content + "</item>\r\n";
                 }
                 catch
-                { }
+                {
+                    //丢弃未写完的条目
+                    Content = Content.Substring(0, iItemStart);
+                }
             }
             SDr.Close();
             SDr.Dispose();

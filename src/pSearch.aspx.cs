@@ -51,7 +51,7 @@ namespace Ralnelia.Blog
                 Ralnelia_SqlHelper.ExecuteNonQuery(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, sql);
                 // The search key and page go back into the redirect so the user stays on the same
                 // results.
-                Response.Redirect("pSearch.aspx?skey=" + Server.UrlPathEncode(skey) + "&Page=" + Page);
+                Response.Redirect("pSearch.aspx?skey=" + HttpUtility.UrlEncode(skey) + "&Page=" + Page);
             }
         }
 

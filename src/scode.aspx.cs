@@ -40,11 +40,8 @@ namespace Ralnelia.Blog
                 return;
             }
 
-            //这里是设置验证码的cookie
-            HttpCookie yzcookie = new HttpCookie("vCode");
-            yzcookie.Value = checkCode.ToLower();
-            yzcookie.Expires = System.DateTime.Now.AddDays(1);
-            HttpContext.Current.Response.Cookies.Add(yzcookie);
+            //验证码存于服务器端的Session，不发给客户端
+            HttpContext.Current.Session["vCode"] = checkCode.ToLower();
 
             Random rnd = new Random();
             //背景噪音颜色。        
@@ -65,7 +62,7 @@ namespace Ralnelia.Blog
                 int iX2 = rnd.Next(image.Width);
                 int iY1 = rnd.Next(image.Height);
                 int iY2 = rnd.Next(image.Height);
-                g.DrawLine(new Pen(c[iColor]), iX1, iY1, iX2, iY2);
+                using (Pen p = new Pen(c[iColor])) g.DrawLine(p, iX1, iY1, iX2, iY2);
             }
 
             //产生9个噪音点。
@@ -73,7 +70,7 @@ namespace Ralnelia.Blog
             {
                 int x = rnd.Next(image.Width);
                 int y = rnd.Next(image.Height);
-                g.DrawRectangle(new Pen(Color.LightGray, 0), x, y, 1, 1);
+                using (Pen p = new Pen(Color.LightGray, 0)) g.DrawRectangle(p, x, y, 1, 1);
             }
             //验证码的长度
             for (int i = 0; i < checkCode.Length; i++)
@@ -90,12 +87,15 @@ namespace Ralnelia.Blog
                     ii = 2;
                 }
                 g.DrawString(checkCode.Substring(i, 1), f, b, 10 + (i * 18), ii);
+                f.Dispose();
+                b.Dispose();
             }
             //画图片的边框线
-            g.DrawRectangle(new Pen(Color.White, 0), 0, 0, image.Width - 1, image.Height - 1);
+            using (Pen p = new Pen(Color.White, 0)) g.DrawRectangle(p, 0, 0, image.Width - 1, image.Height - 1);
 
             //保存图片数据
-            image = MakeTransparentGif(image, Color.White);
+            Bitmap src = image;
+            image = MakeTransparentGif(src, Color.White);
             MemoryStream stream = new MemoryStream();
             image.Save(stream, ImageFormat.Gif);
 
@@ -105,6 +105,7 @@ namespace Ralnelia.Blog
             System.Web.HttpContext.Current.Response.BinaryWrite(stream.ToArray());
             g.Dispose();
             image.Dispose();
+            src.Dispose();
         }
         /// <summary>
         /// 去背景色

@@ -28,7 +28,7 @@ namespace Ralnelia.Blog
             int iPage = 1;
             if (Request["Page"] != null)
             {
-                iPage = Convert.ToInt32(Request["Page"].ToString());
+                iPage = Ralnelia_Function.RequestIsNumber("Page");
             }
             Response.Write(Ralnelia_Html.Search(sKey, iPage));
         }

@@ -35,9 +35,10 @@ namespace Ralnelia.Blog
                 HttpContext.Current.Response.Write("security error");
                 HttpContext.Current.Response.End();
             }
-            SqlDataReader SDr = Ralnelia_SqlHelper.ExecuteReader(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "SELECT * FROM [Ralnelia_UOnlines] where [UserName]=@UserName and [OSessionID]=@OSessionID", new SqlParameter("@UserName", Request.Cookies["tUser"]["tUserName"].ToString()), new SqlParameter("@OSessionID", Request.Cookies["tUser"]["tSessionID"].ToString()));
+            SqlDataReader SDr = Ralnelia_SqlHelper.ExecuteReader(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "SELECT * FROM [Ralnelia_UOnlines] where [UserName]=@UserName and [OSessionID]=@OSessionID", new SqlParameter("@UserName", Ralnelia_Function.InputText(Request.Cookies["tUser"]["tUserName"].ToString())), new SqlParameter("@OSessionID", Request.Cookies["tUser"]["tSessionID"].ToString()));
             if (!SDr.Read())
             {
+                SDr.Close();
                 HttpContext.Current.Response.Write("security error");
                 HttpContext.Current.Response.End();
             }
@@ -46,6 +47,7 @@ namespace Ralnelia.Blog
                 int tDifferTime = Math.Abs(Ralnelia_Function.TimeDiffer(System.DateTime.Now, (DateTime)SDr["UpdateTime"]));
                 if (tDifferTime > 3000)
                 {
+                    SDr.Close();
                     HttpContext.Current.Response.Write("security error");
                     HttpContext.Current.Response.End();
                 }

@@ -22,7 +22,7 @@ namespace Ralnelia.Blog
             if (Request.Cookies["tUser"] != null)
             {
                 //更新同时在线时间
-                Ralnelia_SqlHelper.ExecuteNonQuery(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "update [Ralnelia_UOnlines] set [UpdateTime]='" + System.DateTime.Now + "'  where  [UserName]=@UserName and  [OSessionID]=@OSessionID", new SqlParameter("@UserName", Request.Cookies["tUser"]["tUserName"].ToString()), new SqlParameter("@OSessionID", Request.Cookies["tUser"]["tSessionID"].ToString()));
+                Ralnelia_SqlHelper.ExecuteNonQuery(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "update [Ralnelia_UOnlines] set [UpdateTime]='" + System.DateTime.Now + "'  where  [UserName]=@UserName and  [OSessionID]=@OSessionID", new SqlParameter("@UserName", Ralnelia_Function.InputText(Request.Cookies["tUser"]["tUserName"].ToString())), new SqlParameter("@OSessionID", Request.Cookies["tUser"]["tSessionID"].ToString()));
             }
         }
     }

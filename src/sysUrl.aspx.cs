@@ -40,7 +40,7 @@ namespace Ralnelia.Blog
                     HttpContext.Current.Response.End();
                 }
             }
-            catch
+            catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
             {
                 HttpContext.Current.Response.Write("security error");
                 HttpContext.Current.Response.End();

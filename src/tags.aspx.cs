@@ -32,7 +32,7 @@ namespace Ralnelia.Blog
             int iPage = 1;
             if (Request["Page"] != null)
             {
-                iPage = Convert.ToInt32(Request["Page"].ToString());
+                iPage = Ralnelia_Function.RequestIsNumber("Page");
             }
             Ralnelia_SqlHelper.ExecuteNonQuery(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "update [Ralnelia_Tags] set [HitCount]=[HitCount]+1 where [TagText]=@TagText", new SqlParameter("@TagText", sTag));
             Response.Write(Ralnelia_Html.Tags(sTag,iPage));

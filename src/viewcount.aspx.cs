@@ -14,12 +14,12 @@ namespace Ralnelia.Blog
         protected void Page_Load(object sender, System.EventArgs e)
         {
             int PostID = Ralnelia_Function.RequestIsNumber("id");
-            int ViewCount = (int)Ralnelia_SqlHelper.ExecuteScalar(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "select [ViewCount] from [Ralnelia_Posts] where [PostID]=" + PostID);
+            int ViewCount = Convert.ToInt32(Ralnelia_SqlHelper.ExecuteScalar(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "select [ViewCount] from [Ralnelia_Posts] where [PostID]=" + PostID));
             if (Request["tj"] != null)
             {
                 ViewCount = ViewCount + 1;
                 Response.Write("document.write(\"" + ViewCount + "\");");
-                Ralnelia_SqlHelper.ExecuteNonQuery(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "update [Ralnelia_Posts] set [ViewCount]=" + ViewCount + " where [PostID]=" + PostID + "");
+                Ralnelia_SqlHelper.ExecuteNonQuery(Ralnelia_SqlHelper.DbConnectionString, CommandType.Text, "update [Ralnelia_Posts] set [ViewCount]=[ViewCount]+1 where [PostID]=" + PostID + "");
             }
             else
             {

@@ -65,12 +65,18 @@ namespace Ralnelia.Blog.Tests
             home = site.NewBrowser().Get("/admin/sysHome.aspx");
             Assert.Contains("security error", home);
             Assert.DoesNotContain("已注册", home);
+            Browser f = site.NewBrowser(); // login cookies made by hand, with no login behind them
+            f.Cookies.Add(new Uri(site.BaseUrl), new System.Net.Cookie("tUser", "tUserID=1&tUserName=" + SiteFixture.AdminName + "&tSessionID=x", "/"));
+            f.Cookies.Add(new Uri(site.BaseUrl), new System.Net.Cookie("SecurityID", Id(b), "/"));
+            Assert.Contains("security error", f.Get("/admin/System/UserShow.aspx"));
 
             // Every address the forms accept logs in, "+" and "'" too; what is no address is refused.
             foreach (string prefix in new[] { "li+", "o'" })
             {
-                Login(NewUser("p123456", prefix), "p123456", out body);
+                Browser u = Login(NewUser("p123456", prefix), "p123456", out body);
                 Assert.Contains("name=\"ifrm\"", body);
+                Assert.Contains("<form", u.Get("/admin/System/EditPass.aspx"));
+                Assert.Equal("succeed", u.Get("/common/sysOnlines.aspx?id=" + Id(u)));
             }
             Login("not-an-email", "p123456", out body);
             Assert.StartsWith("security error", body);
@@ -204,16 +210,18 @@ namespace Ralnelia.Blog.Tests
             Func<string, string> get = k => Regex.Match(cfg, "<" + k + ">([^<]*)</" + k + ">").Groups[1].Value;
             try
             {
-                Assert.Contains("博客设置更新成功", b.Submit("/admin/System/SysConfig.aspx", new Form { { "SiteTitle", "Title " + n }, { "DirCat", "cat" + n } }));
+                Assert.Contains("博客设置更新成功", b.Submit("/admin/System/SysConfig.aspx", new Form { { "SiteTitle", "Title " + n }, { "DirCat", "cat" + n }, { "SiteDes", "it's " + n } }));
                 string saved = site.ReadFile("/xml/webconfig.config");
                 Assert.Contains("<SiteTitle>Title " + n + "</SiteTitle>", saved);
                 Assert.Contains("<DirCat>cat" + n + "</DirCat>", saved);
                 Assert.StartsWith("/cat" + n + "/", (string)site.Scalar("select top 1 [VisitUrl] from [Ralnelia_Categorys] order by [CategoryID]"));
-                Assert.Contains("value=\"Title " + n + "\"", b.Get("/admin/System/SysConfig.aspx"));
+                string form = b.Get("/admin/System/SysConfig.aspx");
+                Assert.Contains("value=\"Title " + n + "\"", form);
+                Assert.Contains("it&#39;s " + n + "</textarea>", form);
             }
             finally
             {
-                b.Submit("/admin/System/SysConfig.aspx", new Form { { "SiteTitle", get("SiteTitle") }, { "DirCat", get("DirCat") }, { "SiteUrl", get("SiteUrl") } });
+                b.Submit("/admin/System/SysConfig.aspx", new Form { { "SiteTitle", get("SiteTitle") }, { "DirCat", get("DirCat") }, { "SiteUrl", get("SiteUrl") }, { "SiteDes", get("SiteDes") } });
             }
         }
 
@@ -249,14 +257,20 @@ namespace Ralnelia.Blog.Tests
             Assert.Contains("/common/LoadFile.aspx?filePath=/temp/", b.Url);
             Assert.Contains("template/index.html", pack);
             byte[] all = b.GetBytes(b.Url);
-            using (HttpClient c = new HttpClient())
+            using (HttpClient c = new HttpClient(new HttpClientHandler { CookieContainer = b.Cookies }) { Timeout = TimeSpan.FromSeconds(20) })
             {
                 HttpRequestMessage r = new HttpRequestMessage(HttpMethod.Get, b.Url);
                 r.Headers.Range = new RangeHeaderValue(10, 29);
                 HttpResponseMessage res = c.SendAsync(r).Result;
                 Assert.Equal(206, (int)res.StatusCode);
                 Assert.Equal(all.Skip(10).Take(20).ToArray(), res.Content.ReadAsByteArrayAsync().Result);
+                r = new HttpRequestMessage(HttpMethod.Get, b.Url);
+                r.Headers.Range = new RangeHeaderValue(10, all.Length + 100);
+                Assert.Equal(all.Skip(10).ToArray(), c.SendAsync(r).Result.Content.ReadAsByteArrayAsync().Result);
             }
+            // The package is the logged-in admin's only; other site files are not handed out.
+            Assert.Contains("security error", site.NewBrowser().Get(b.Url));
+            Assert.Contains("security error", b.Get("/common/LoadFile.aspx?filePath=/theme/default/screenshot.png"));
 
             string id = "t" + Uniq(), path = "/theme/" + id + "/";
             byte[] upload = Encoding.UTF8.GetBytes(Regex.Replace(Encoding.UTF8.GetString(all), "<id>[^<]*</id>", "<id>" + id + "</id>"));
@@ -264,8 +278,9 @@ namespace Ralnelia.Blog.Tests
             Assert.Equal(site.ReadFile("/theme/default/template/index.html"), site.ReadFile(path + "template/index.html"));
             Assert.Contains("?qThemePath=" + path, b.Get("/admin/System/ThemeShow.aspx"));
 
-            Assert.Contains("主题信息更新成功", b.Submit("/admin/System/ThemeInfo.aspx?tPath=" + path, new Form { { "xname", "Name " + id } }));
-            Assert.Contains("<name>Name " + id + "</name>", site.ReadFile(path + "theme.xml"));
+            Assert.Contains("主题信息更新成功", b.Submit("/admin/System/ThemeInfo.aspx?tPath=" + path, new Form { { "xname", "Name <i>" + id } }));
+            Assert.Contains("<name>Name &lt;i&gt;" + id + "</name>", site.ReadFile(path + "theme.xml"));
+            Assert.Contains("<h3>Name &lt;i&gt;" + id + "</h3>", b.Get("/admin/System/ThemeShow.aspx"));
             try
             {
                 Assert.Contains("新主题更改成功", b.Get("/admin/System/ThemeShow.aspx?qThemePath=" + path));
@@ -275,6 +290,9 @@ namespace Ralnelia.Blog.Tests
             Assert.Contains("<ThemePath>/theme/default/</ThemePath>", site.ReadFile("/xml/webconfig.config"));
             b.Get("/admin/System/ThemeShow.aspx?delThemePath=" + path);
             Assert.False(Directory.Exists(Path.Combine(site.WebRoot, "theme", id)));
+            Directory.CreateDirectory(Path.Combine(site.WebRoot, "upfile", id));
+            b.Get("/admin/System/ThemeShow.aspx?delThemePath=/upfile/" + id + "/");
+            Assert.True(Directory.Exists(Path.Combine(site.WebRoot, "upfile", id)));
         }
 
         [Fact]

@@ -103,6 +103,12 @@ namespace Ralnelia.Blog.Tests
             Assert.True(File.Exists(Path.Combine(site.WebRoot, newPic.TrimStart('/'))));
             Assert.Equal(0, N("select count(*) from [Ralnelia_Atts] where [AttPath]=@p0", oldPic));
             Assert.DoesNotContain(oldPic, b.Get("/admin/Post/AttShow.aspx"));
+
+            // A new picture with an alias another post holds: nothing saved, the post's picture kept.
+            AddPost(b, "o" + u, new Form { { "VisitFile", "o" + u } });
+            Assert.Contains("别名重复", b.Submit("/admin/Post/PostEdit.aspx?PostID=" + id, new Form { { "VisitFile", "o" + u } }, "Button1", "FileUpload1", "c.png", Png));
+            Assert.Equal(newPic, S("select [PicPath] from [Ralnelia_Posts] where [PostID]=" + id));
+            Assert.True(File.Exists(Path.Combine(site.WebRoot, newPic.TrimStart('/'))));
             Q("update [Ralnelia_Posts] set [IsTop]=0 where [PostID]=" + id);
         }
 
@@ -274,6 +280,7 @@ namespace Ralnelia.Blog.Tests
             Assert.Contains("ln" + u, site.ReadFile("/js/alinks.js"));
             b.Submit("/admin/Post/ALinkEdit.aspx?LinkID=" + id, new Form { { "LinkDes", "d" + u } });
             Assert.Equal("d" + u, S("select [LinkDes] from [Ralnelia_ALinks] where [LinkID]=" + id));
+            Assert.Contains("title=\\\"d" + u, site.ReadFile("/js/alinks.js"));
             Assert.Contains("ALinkEdit.aspx?LinkID=" + id, b.Get("/admin/Post/ALinkShow.aspx"));
             b.Get("/admin/Post/ALinkShow.aspx?delID=" + id);
             Assert.Equal(0, N("select count(*) from [Ralnelia_ALinks] where [LinkID]=" + id));

@@ -35,11 +35,14 @@ namespace Ralnelia.Blog.Tests
                     new SqlParameter("@t", prefix + "-" + i.ToString("00")), new SqlParameter("@k", keywords), new SqlParameter("@d", DateTime.Now));
         }
 
+        /// <summary>Asks for a code image; reads its answer, which stays in the server's session, through a page added to the test's copy of the site.</summary>
         string Code(Browser b)
         {
             byte[] gif = b.GetBytes("/common/scode.aspx");
             Assert.Equal("GIF", System.Text.Encoding.ASCII.GetString(gif, 0, 3));
-            return b.Cookies.GetCookies(new Uri(site.BaseUrl))["vCode"].Value;
+            Assert.Null(b.Cookies.GetCookies(new Uri(site.BaseUrl))["vCode"]);
+            File.WriteAllText(Path.Combine(site.WebRoot, "vcode.aspx"), "<%@ Page Language=\"C#\" %><%= Session[\"vCode\"] %>");
+            return b.Get("/vcode.aspx");
         }
 
         [Fact]
@@ -98,6 +101,11 @@ namespace Ralnelia.Blog.Tests
             Assert.Contains("nice " + title, site.ReadFile(url));
             Assert.Equal(1, (int)site.Scalar("select [CommentCount] from [Ralnelia_Posts] where [PostID]=" + id));
             Assert.Equal("document.write(\"1\");", b.Get("/common/commentcount.aspx?id=" + id).Trim());
+
+            // The way back stays on this site, and a quote in it stays inside the script's string.
+            Func<string, string> back = returnURL => b.Post("/common/commentsave.aspx", new Form { { "id", id.ToString() }, { "returnURL", returnURL }, { "iContent", "again" }, { "mcode", code } }, url);
+            Assert.Contains("window.location.href='" + url + "#it\\u0027s?", back(url + "#it's"));
+            Assert.Contains("window.location.href='/?", back("http://example.org/"));
         }
 
         [Fact]
@@ -112,6 +120,10 @@ namespace Ralnelia.Blog.Tests
             Assert.Contains("验证码错误", post("text", "wrong", url));
             Assert.Contains("请你填写评论", post("", code, url));
             Assert.Contains("提交错误", post("text", code, null));
+            Browser n = site.NewBrowser(); // has asked for no code: neither none nor one of its own passes
+            n.Cookies.Add(new Uri(site.BaseUrl), new System.Net.Cookie("vCode", "abcde", "/"));
+            Assert.Contains("验证码错误", n.Post("/common/commentsave.aspx", new Form { { "id", id.ToString() }, { "returnURL", url }, { "iContent", "text" } }, url));
+            Assert.Contains("验证码错误", n.Post("/common/commentsave.aspx", new Form { { "id", id.ToString() }, { "returnURL", url }, { "iContent", "text" }, { "mcode", "abcde" } }, url));
             string config = Path.Combine(site.WebRoot, "xml/webconfig.config"), saved = File.ReadAllText(config);
             try
             {
@@ -143,6 +155,15 @@ namespace Ralnelia.Blog.Tests
             x.LoadXml(site.NewBrowser().Get("/feed.aspx"));
             Assert.Equal("2.0", x.DocumentElement.GetAttribute("version"));
             Assert.NotNull(x.SelectSingleNode("/rss/channel/item[title='" + title + "']"));
+
+            // A post with no date is left out whole.
+            site.Scalar("insert into [Ralnelia_Posts]([CategoryID],[Title],[Intro],[VisitUrl]) values(1,@t,'','')", new SqlParameter("@t", "Undated " + title));
+            try
+            {
+                x.LoadXml(site.NewBrowser().Get("/feed.aspx"));
+                Assert.Null(x.SelectSingleNode("/rss/channel/item[title='Undated " + title + "']"));
+            }
+            finally { site.Scalar("delete from [Ralnelia_Posts] where [Title]=@t", new SqlParameter("@t", "Undated " + title)); }
         }
 
         [Fact]
