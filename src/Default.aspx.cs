@@ -96,13 +96,5 @@ namespace Ralnelia.Blog
             sdr.Close();
             sdr.Dispose();
         }
-        protected System.Web.Profile.DefaultProfile Profile
-        {
-            get { return ((System.Web.Profile.DefaultProfile)(this.Context.Profile)); }
-        }
-        protected ASP.global_asax ApplicationInstance
-        {
-            get { return ((ASP.global_asax)(this.Context.ApplicationInstance)); }
-        }
     }
 }

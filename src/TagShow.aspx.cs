@@ -65,13 +65,5 @@ namespace Ralnelia.Blog
             }
             return string.Join(",", list.ToArray());
         }
-        protected System.Web.Profile.DefaultProfile Profile
-        {
-            get { return ((System.Web.Profile.DefaultProfile)(this.Context.Profile)); }
-        }
-        protected ASP.global_asax ApplicationInstance
-        {
-            get { return ((ASP.global_asax)(this.Context.ApplicationInstance)); }
-        }
     }
 }

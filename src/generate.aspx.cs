@@ -12,15 +12,6 @@ namespace Ralnelia.Blog
     {
         protected HtmlForm form1;
 
-        protected System.Web.Profile.DefaultProfile Profile
-        {
-            get { return ((System.Web.Profile.DefaultProfile)(this.Context.Profile)); }
-        }
-        protected ASP.global_asax ApplicationInstance
-        {
-            get { return ((ASP.global_asax)(this.Context.ApplicationInstance)); }
-        }
-
         protected void Page_Load(object sender, EventArgs e)
         {
             Ralnelia_System.security_ifrm();

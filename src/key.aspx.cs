@@ -42,13 +42,5 @@ namespace Ralnelia.Blog
             //转回首页
             Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，网站序列号更新成功！\\n');window.location.href='Default.aspx';</script>");
         }
-        protected System.Web.Profile.DefaultProfile Profile
-        {
-            get { return ((System.Web.Profile.DefaultProfile)(this.Context.Profile)); }
-        }
-        protected ASP.global_asax ApplicationInstance
-        {
-            get { return ((ASP.global_asax)(this.Context.ApplicationInstance)); }
-        }
     }
 }

@@ -19,13 +19,5 @@ namespace Ralnelia.Blog
                 Response.Write(Ralnelia_Version.SysMain());
             }
         }
-        protected System.Web.Profile.DefaultProfile Profile
-        {
-            get { return ((System.Web.Profile.DefaultProfile)(this.Context.Profile)); }
-        }
-        protected ASP.global_asax ApplicationInstance
-        {
-            get { return ((ASP.global_asax)(this.Context.ApplicationInstance)); }
-        }
     }
 }

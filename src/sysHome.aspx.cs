@@ -10,14 +10,6 @@ namespace Ralnelia.Blog
 {
     public class admin_sysHome : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
     {
-        protected System.Web.Profile.DefaultProfile Profile
-        {
-            get { return ((System.Web.Profile.DefaultProfile)(this.Context.Profile)); }
-        }
-        protected ASP.global_asax ApplicationInstance
-        {
-            get { return ((ASP.global_asax)(this.Context.ApplicationInstance)); }
-        }
         protected void Page_Load(object sender, EventArgs e)
         {
             Response.Write(Ralnelia_Version.SysHome());

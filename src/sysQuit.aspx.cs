@@ -26,13 +26,5 @@ namespace Ralnelia.Blog
             Response.Redirect("Default.aspx");
 
         }
-        protected System.Web.Profile.DefaultProfile Profile
-        {
-            get { return ((System.Web.Profile.DefaultProfile)(this.Context.Profile)); }
-        }
-        protected ASP.global_asax ApplicationInstance
-        {
-            get { return ((ASP.global_asax)(this.Context.ApplicationInstance)); }
-        }
     }
 }

@@ -11,17 +11,6 @@ namespace Ralnelia.Blog
 {
     public class tags : System.Web.UI.Page
     {
-        protected System.Web.Profile.DefaultProfile Profile {
-            get {
-                return ((System.Web.Profile.DefaultProfile)(this.Context.Profile));
-            }
-        }
-    
-        protected ASP.global_asax ApplicationInstance {
-            get {
-                return ((ASP.global_asax)(this.Context.ApplicationInstance));
-            }
-        }
         protected void Page_Load(object sender, System.EventArgs e)
         {
             string sTag = "";
