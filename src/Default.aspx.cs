@@ -49,7 +49,6 @@ namespace Ralnelia.Blog
         {
             string txtname = Ralnelia_Function.InputText(UserName.Text.ToString());
             string txtpass = Ralnelia_Function.MD5(UserPass.Text.ToString());
-            string userip = Ralnelia_Function.GetClientIP();
 
             int FailNum = Ralnelia_System.LoginFailNum(txtname);
 

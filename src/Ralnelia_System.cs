@@ -349,7 +349,6 @@ namespace Ralnelia.Blog
                 //显示theme文件夹下面的文件目录
                 //theme.xml
                 DirectoryInfo di = new DirectoryInfo(HttpContext.Current.Server.MapPath(strFilePath));
-                FileInfo[] fi = di.GetFiles();
                 DirectoryInfo[] dis = di.GetDirectories();
                 foreach (DirectoryInfo info in dis)
                 {
@@ -568,7 +567,7 @@ namespace Ralnelia.Blog
 
                     xmlstr += "<tfile>\r\n";
                     xmlstr = xmlstr + "<tpath>" + tLink + "</tpath>\r\n";
-                    xmlstr = xmlstr + "<tcontent>" + FileToBinary(HttpContext.Current.Server.MapPath(mThemePath + tLink)) + "</tcontent>\r\n"; ;
+                    xmlstr = xmlstr + "<tcontent>" + FileToBinary(HttpContext.Current.Server.MapPath(mThemePath + tLink)) + "</tcontent>\r\n";
                     xmlstr += "</tfile>\r\n";
                 }
                 xmlstr += "</themefile>\r\n";

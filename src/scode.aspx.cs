@@ -21,7 +21,6 @@ namespace Ralnelia.Blog
         private string GenCode(int num)
         {
             string allChar = "abcdefghijklmnopqrstuvwxyz0123456789";
-            allChar.ToCharArray();
             string randomCode = "";
 
             Random random = new Random();

@@ -27,7 +27,7 @@ namespace Ralnelia.Blog
                 string sTestUrl = Request["sUrl"].ToString();
                 if (HttpContext.Current.Request.Cookies["SecurityID"] != null)
                 {
-                    string sTestIDUrl = "main.aspx?id=" + Request.Cookies["SecurityID"].Value.ToString(); ;
+                    string sTestIDUrl = "main.aspx?id=" + Request.Cookies["SecurityID"].Value.ToString();
                     if (sTestUrl.LastIndexOf(sTestIDUrl) < 1)
                     {
                         HttpContext.Current.Response.Write("security error");
