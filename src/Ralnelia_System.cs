@@ -673,13 +673,13 @@ namespace Ralnelia.Blog
         public static string FileToBinary(string FilePath)
         {
             FileStream fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read);
-            int fi = Convert.ToInt32(fs.Length);
-            byte[] buffer = new byte[fi];
+            int fileLength = Convert.ToInt32(fs.Length);
+            byte[] buffer = new byte[fileLength];
             BinaryReader br = new BinaryReader(fs);
             int i;
-            for (i = 0; i < fi; i++)
+            for (i = 0; i < fileLength; i++)
             {
-                br.Read(buffer, 0, fi);
+                br.Read(buffer, 0, fileLength);
             }
             br.Close();
             fs.Close();

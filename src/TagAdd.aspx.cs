@@ -37,14 +37,14 @@ namespace Ralnelia.Blog
         // 添加标签
         protected void Button1_Click(object sender, EventArgs e)
         {
-            int i = 0;
+            int tagLen = 0;
             string tagText = Ralnelia_Function.InputText(TagText.Text.ToString());
             int hitCount = Convert.ToInt32(HitCount.Text.ToString());
             int citeCount = Convert.ToInt32(CiteCount.Text.ToString());
 
             int isElite = 0;
             // The tag length is measured after InputText, and is stored as TagLen.
-            i = tagText.Length;
+            tagLen = tagText.Length;
             string keywords = Ralnelia_Function.InputText(Keywords.Text.ToString());
             string description = Ralnelia_Function.InputText(Description.Text.ToString());
             // Keywords are cut to 100 characters before full-width commas and enumeration commas
@@ -54,7 +54,7 @@ namespace Ralnelia.Blog
             keywords = keywords.Replace("，", ",").Replace("、", ",");
             // A tag of zero or one character is rejected, so single-character tags are never
             // stored.
-            if (i > 1)
+            if (tagLen > 1)
             {
                 // The duplicate check and the insert run on separate connections, so two requests
                 // posted at the same moment can both pass this check.
@@ -66,7 +66,7 @@ namespace Ralnelia.Blog
 
                 // Tag text, keywords and description go in as parameters; the numbers and the
                 // current time are put into the SQL text directly.
-                string sql = "insert into [Ralnelia_Tags]([TagLen],[TagText],[HitCount],[CiteCount],[Keywords],[Description],[IsElite],[UpdateTime]) values(" + i + ",@TagText," + hitCount + "," + citeCount + ",@Keywords,@Description," + isElite + ",'" + System.DateTime.Now + "')";
+                string sql = "insert into [Ralnelia_Tags]([TagLen],[TagText],[HitCount],[CiteCount],[Keywords],[Description],[IsElite],[UpdateTime]) values(" + tagLen + ",@TagText," + hitCount + "," + citeCount + ",@Keywords,@Description," + isElite + ",'" + System.DateTime.Now + "')";
                 ExecuteNonQuery(sql,
                     new SqlParameter("@TagText", tagText),
                     new SqlParameter("@Keywords", keywords),

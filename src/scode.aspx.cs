@@ -80,12 +80,12 @@ namespace Ralnelia.Blog
                 int findex = rnd.Next(4);
                 Font f = new System.Drawing.Font(font[findex], 14, System.Drawing.FontStyle.Bold);
                 Brush b = new System.Drawing.SolidBrush(c[cindex]);
-                int ii = 4;
+                int y = 4;
                 if ((i + 1) % 2 == 0)
                 {
-                    ii = 2;
+                    y = 2;
                 }
-                g.DrawString(checkCode.Substring(i, 1), f, b, 10 + (i * 18), ii);
+                g.DrawString(checkCode.Substring(i, 1), f, b, 10 + (i * 18), y);
                 f.Dispose();
                 b.Dispose();
             }
