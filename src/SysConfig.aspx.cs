@@ -29,13 +29,13 @@ namespace Ralnelia.Blog
             Ralnelia_Version.Copyright();
             if (!IsPostBack)
             {
-                SiteTitle.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.SiteTitle"));
-                SubTitle.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.SubTitle"));
-                string qCurrentDoName = System.Web.HttpContext.Current.Request.Url.AbsoluteUri.ToString().Replace(("/admin/System/SysConfig.aspx"), "");
-                string qConfigDoName = Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.SiteUrl");
+                SiteTitle.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.SiteTitle"));
+                SubTitle.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.SubTitle"));
+                string qCurrentDoName = System.Web.HttpContext.Current.Request.Url.AbsoluteUri.ToString().Replace("/admin/System/SysConfig.aspx", "");
+                string qConfigDoName = Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.SiteUrl");
                 if (string.Compare(qConfigDoName, "") == 0)
                 {
-                    SiteUrl.Text = (qCurrentDoName);
+                    SiteUrl.Text = qCurrentDoName;
                 }
                 else if (qConfigDoName.IndexOf(qCurrentDoName) > -1)
                 {
@@ -43,18 +43,18 @@ namespace Ralnelia.Blog
                 }
                 else
                 {
-                    SiteUrl.Text = (qCurrentDoName);
+                    SiteUrl.Text = qCurrentDoName;
                 }
-                SiteKey.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.SiteKey"));
-                SiteDes.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.SiteDes"));
-                DirPost.Text = Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.DirPost");
-                DirPage.Text = Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.DirPage");
-                DirCat.Text = Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.DirCat");
-                DirArc.Text = Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.DirArc");
-                ModelPost.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.ModelPost"));
-                ModelPage.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.ModelPage"));
-                ModelCat.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.ModelCat"));
-                ModelArc.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead(("/xml/webconfig.config"), "configuration.ModelArc"));
+                SiteKey.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.SiteKey"));
+                SiteDes.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.SiteDes"));
+                DirPost.Text = Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.DirPost");
+                DirPage.Text = Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.DirPage");
+                DirCat.Text = Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.DirCat");
+                DirArc.Text = Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.DirArc");
+                ModelPost.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.ModelPost"));
+                ModelPage.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.ModelPage"));
+                ModelCat.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.ModelCat"));
+                ModelArc.Text = Ralnelia_Function.OutputText(Ralnelia_Function.XMLRead("/xml/webconfig.config", "configuration.ModelArc"));
             }
 
         }
@@ -77,19 +77,19 @@ namespace Ralnelia.Blog
 
             qSiteKey = qSiteKey.Replace("、", ",").Replace("，", ",");
 
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.SiteTitle", qSiteTitle);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.SubTitle", qSubTitle);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.SiteUrl", qSiteUrl);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.SiteKey", qSiteKey);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.SiteDes", qSiteDes);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.DirPost", qDirPost);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.DirPage", qDirPage);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.DirCat", qDirCat);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.DirArc", qDirArc);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.ModelPost", qModelPost);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.ModelPage", qModelPage);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.ModelCat", qModelCat);
-            Ralnelia_Function.XMLUpdate(("/xml/webconfig.config"), "configuration.ModelArc", qModelArc);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.SiteTitle", qSiteTitle);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.SubTitle", qSubTitle);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.SiteUrl", qSiteUrl);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.SiteKey", qSiteKey);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.SiteDes", qSiteDes);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.DirPost", qDirPost);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.DirPage", qDirPage);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.DirCat", qDirCat);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.DirArc", qDirArc);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.ModelPost", qModelPost);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.ModelPage", qModelPage);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.ModelCat", qModelCat);
+            Ralnelia_Function.XMLUpdate("/xml/webconfig.config", "configuration.ModelArc", qModelArc);
             Ralnelia_Html.UpBuild(qDirPost, qDirPage, qDirCat, qDirArc, qModelPost, qModelPage, qModelCat, qModelArc);
             Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，博客设置更新成功！\\n');window.location.href='SysConfig.aspx';</script>");
         }
